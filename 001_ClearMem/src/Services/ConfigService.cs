@@ -1,0 +1,82 @@
+using ClearMem.Models.Config;
+using System;
+using System.IO;
+using System.Xml.Linq;
+
+namespace ClearMem.Services
+{
+    public class ConfigService : IConfigService
+    {
+        /// <summary>
+        /// This is a relative path, so it resolves against the current working directory.
+        /// </summary>
+        private const string CONFIG_PATH = "ClearMem.config";
+
+        private IConfig _cfg;
+
+        public ConfigService()
+        {
+            this.Config = new Config();
+        }
+
+        public IConfig Config
+        {
+            get { return this._cfg; }
+            private set { this._cfg = value; }
+        }
+
+        public void AddRun(Run run)
+        {
+            this.Config.History.Runs.Add(run);
+        }
+
+        public void Load()
+        {
+            if (!File.Exists(CONFIG_PATH))
+            {
+                Config = new Config();
+                return;
+            }
+
+            try
+            {
+                using (Stream fstream = File.OpenRead(CONFIG_PATH))
+                {
+                    XDocument doc = XDocument.Load(fstream);
+                    // A missing root element or Version attribute gives null, which is still
+                    // passed to the reader factory.
+                    string version = doc.Element("Config")?.Attribute("Version")?.Value;
+
+                    // XDocument.Load has consumed the stream. Rewind so the versioned reader
+                    // parses from the start.
+                    fstream.Seek(0, SeekOrigin.Begin);
+
+                    IConfigReader reader = ConfigReaderFactory.Get(version);
+                    Config = reader.Read(fstream) ?? new Config();
+                }
+            }
+            catch
+            {
+                // Any read or parse error silently falls back to default settings.
+                Config = new Config();
+            }
+        }
+
+        public void Save()
+        {
+            try
+            {
+                // File.Create replaces any existing file. Exceptions are discarded here, so
+                // callers see no failed write.
+                using (Stream fstream = File.Create(CONFIG_PATH))
+                {
+                    IConfigWriter writer = ConfigWriterFactory.Get();
+                    writer.Write(Config, fstream);
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}
