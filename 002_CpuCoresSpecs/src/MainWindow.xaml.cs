@@ -439,7 +439,8 @@ namespace CpuCores.Specs
 			List<string> lstOsVersion = new List<string>();
 			foreach (var mgmtObj in GetManagementClassProperties("Win32_OperatingSystem"))
 			{
-				lstOsVersion.Add((Convert.ToInt64(mgmtObj["TotalPhysicalMemory"]) / 1024 / 1024 / 1024) +
+				// Win32_OperatingSystem gives its memory size in kilobytes.
+				lstOsVersion.Add((Convert.ToInt64(mgmtObj["TotalVisibleMemorySize"]) / 1024 / 1024) +
 								 "GB - " +
 								 mgmtObj["Caption"] +
 								 (string.IsNullOrWhiteSpace(mgmtObj["CSDVersion"]?.ToString())
