@@ -27,6 +27,12 @@ namespace ClearMem
         public const double Petabyte = Kilobyte * Terabyte;
         public const double Exabyte = Kilobyte * Petabyte;
 
+        /// <summary>
+        /// The results file the overlays write and the log viewer reads, relative to the current
+        /// working directory.
+        /// </summary>
+        public const string LogfilePath = "ClearMem.txt";
+
         private static readonly Regex reSteamLinks = new Regex(@"^steam:\/\/(?:\w+\/)?(\d+)$", RegexOptions.Multiline);
 
         public static double ToRadians(double degrees)
@@ -214,12 +220,12 @@ namespace ClearMem
                 }
                 finally
                 {
-                    // Complete runs in finally, so the loop ends whether the task succeeds or
+                    // EndMessageLoop runs in finally, so the loop ends whether the task succeeds or
                     // throws.
-                    syncContext.Complete();
+                    syncContext.EndMessageLoop();
                 }
             }, null);
-            // Blocks this thread, running posted work until Complete is called.
+            // Blocks this thread, running posted work until EndMessageLoop is called.
             syncContext.BeginMessageLoop();
 
             // Restores the caller's context only after the loop has returned.
@@ -251,7 +257,7 @@ namespace ClearMem
                 }
                 finally
                 {
-                    syncContext.Complete();
+                    syncContext.EndMessageLoop();
                 }
             }, null);
             syncContext.BeginMessageLoop();

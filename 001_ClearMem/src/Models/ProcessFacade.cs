@@ -2,6 +2,7 @@ namespace ClearMem.Models
 {
     using System;
     using System.Diagnostics;
+    using ClearMem.Handler;
 
     /**
      * \brief Facade for Process

@@ -15,7 +15,7 @@ namespace ClearMem.Models
     public class Shortcut
     {
         // Create a regular expression to search with.
-        private static readonly Regex rgxURL = new Regex(@"^(URL[0-9]*)=(.*)$", RegexOptions.Multiline);
+        private static readonly Regex rgxURL = new Regex(@"^(URL[0-9]*|IconFile|IconIndex)=(.*)$", RegexOptions.Multiline);
 
         private readonly string _path;
         private string _target;
@@ -70,9 +70,9 @@ namespace ClearMem.Models
         public bool IsInternetShortcut => _isInternetShortcut;
 
         /// <summary>
-        /// Only lines matching the pattern are considered: URL plus optional digits, an equals
-        /// sign, then a value. Section headers and other lines are skipped. If a name repeats, the
-        /// last line wins.
+        /// Only lines matching the pattern are considered: URL plus optional digits, IconFile or
+        /// IconIndex, an equals sign, then a value. Section headers and other lines are skipped. If
+        /// a name repeats, the last line wins.
         /// </summary>
         private void InitializeInternetShortcutFromFile(string path)
         {

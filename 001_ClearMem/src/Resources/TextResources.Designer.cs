@@ -384,6 +384,15 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ClearMem results.
+        /// </summary>
+        public static string LogFile_Title {
+            get {
+                return ResourceManager.GetString("LogFile_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Close.
         /// </summary>
         public static string LogViewer_Close {

@@ -51,7 +51,7 @@ namespace ClearMem.Services
                     // parses from the start.
                     fstream.Seek(0, SeekOrigin.Begin);
 
-                    IConfigReader reader = ConfigReaderFactory.Get(version);
+                    IConfigReader reader = ConfigIO.Reader(version);
                     Config = reader.Read(fstream) ?? new Config();
                 }
             }
@@ -70,7 +70,7 @@ namespace ClearMem.Services
                 // callers see no failed write.
                 using (Stream fstream = File.Create(CONFIG_PATH))
                 {
-                    IConfigWriter writer = ConfigWriterFactory.Get();
+                    IConfigWriter writer = ConfigIO.Writer();
                     writer.Write(Config, fstream);
                 }
             }

@@ -19,6 +19,10 @@ namespace ClearMem.Services
 		/// Read takes settings text already in memory, unlike the file and stream Load overloads.
 		/// </summary>
 		Task Read(string data);
+		/// <summary>
+		/// Writes back to the file the settings were built with.
+		/// </summary>
+		Task Save();
 		Task Save(string file);
 		Task Save(Stream stream);
 		string Get(string name);

@@ -13,7 +13,7 @@ namespace ClearMem.Services
 		UInt64 GetAvailableSystemMemory();
 		UInt64 GetUsedSystemMemory();
 		string GetExecutablePath(int dwProcessId);
-		ImageSource GetIcon(string strPath, bool bSmall);
+		ImageSource GetIcon(string strPath, bool bSmall = false);
 		bool EmptyWorkingSet(IntPtr hProcess);
 		bool CanEmptyWorkingSet(IntPtr hProcess);
 		bool FlushModifiedList();

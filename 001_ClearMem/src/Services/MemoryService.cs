@@ -211,7 +211,7 @@ namespace ClearMem.Services
             _winApiService.PurgeStandbyList();
 
             // Set delay interval.
-            Thread.Sleep(Math.Max((int)Settings.Default.MemoryDelayTime.TimeSpan.TotalMilliseconds - 5000, 0));
+            Thread.Sleep(Math.Max((int)Properties.Settings.Default.MemoryDelayTime.TimeSpan.TotalMilliseconds - 5000, 0));
 
             // The wait above is the configured delay less 5000 ms, floored at zero: 8 s sleeps
             // 3000 ms and 4 s sleeps 0. Processes are then listed again so WorkingSet64 holds

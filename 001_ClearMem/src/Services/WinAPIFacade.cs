@@ -189,7 +189,7 @@ namespace ClearMem.Services
                                         out var baseAddress, out var regionSize, out var memoryList, out var entryCount, out buffer) != 0)
                     return false;
 
-                bool valid = IsBadReadPtr(memoryList);
+                bool valid = !IsBadReadPtr(memoryList);
 
                 if (!valid)
                     return false;

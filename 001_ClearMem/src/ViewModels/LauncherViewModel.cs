@@ -22,6 +22,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Unity;
 using Utilities = ClearMem.Utilities;
+using Settings = ClearMem.Properties.Settings;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
 using ContextMenu = System.Windows.Controls.ContextMenu;
@@ -233,17 +234,17 @@ namespace ClearMem.ViewModels
             }
         }
 
-        private void LaunchCommandExec(Run run)
+        private void LaunchCommandExec(Run previous)
         {
             // The stored Path is re-parsed, and the new history entry records the resolved target
             // rather than the shortcut file.
-            var lo = ParseAppId(run.Path, out var exe, out var icon, out var name);
+            var lo = ParseAppId(previous.Path, out var exe, out var icon, out var name);
             var dt = DateTime.UtcNow;
             long before;
             long updated;
-            // The default "true" selects the full Overlay. Any other stored value uses
-            // MiniOverlay.
-            if (settings.Get(string.Empty, USEWINDOWEDMODE, "true").Equals("true", StringComparison.Ordinal))
+            // Only "true", stored when the Settings window's mini overlay box is ticked, selects
+            // MiniOverlay. A missing setting or any other value uses the full Overlay.
+            if (!settings.Get(string.Empty, USEWINDOWEDMODE, "false").Equals("true", StringComparison.Ordinal))
             {
                 var a = useOverlay(lo);
                 before = a.Item1;
@@ -275,7 +276,7 @@ namespace ClearMem.ViewModels
             var dt = DateTime.UtcNow;
             long before;
             long updated;
-            if (settings.Get(string.Empty, USEWINDOWEDMODE, "true").Equals("true", StringComparison.Ordinal))
+            if (!settings.Get(string.Empty, USEWINDOWEDMODE, "false").Equals("true", StringComparison.Ordinal))
             {
                 var a = useOverlay(lo);
                 before = a.Item1;
@@ -418,9 +419,9 @@ namespace ClearMem.ViewModels
 
         private void OpenLogFileCommandExec()
         {
-            // The log path is relative to the current working directory. The viewer opens only if
-            // the file exists.
-            if (!File.Exists("RAMCleaner.log"))
+            // The results file the overlays write, relative to the current working directory. The
+            // viewer opens only if the file exists.
+            if (!File.Exists(Utilities.LogfilePath))
                 return;
             eventAggregator.GetEvent<OpenDialogEvent>().Publish(provider.Resolve<LogViewer>());
         }

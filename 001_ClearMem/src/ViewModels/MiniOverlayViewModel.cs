@@ -10,6 +10,7 @@ namespace ClearMem.ViewModels
     using ClearMem.Models;
     using ClearMem.Models.Commands;
     using ClearMem.Properties;
+    using Settings = ClearMem.Properties.Settings;
     using ClearMem.Services;
     using Prism.Mvvm;
     using Unity;

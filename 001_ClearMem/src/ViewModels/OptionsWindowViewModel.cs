@@ -1,7 +1,5 @@
 using ClearMem.Models.Commands;
-using ClearMem.Models.CPUAccess;
 using ClearMem.Models.Events;
-using ClearMem.Models.ProcessTools;
 using ClearMem.Views;
 using Prism.Events;
 using Prism.Mvvm;
@@ -64,7 +62,7 @@ namespace ClearMem.ViewModels
 				{
 					// Starting a link opens it with the system's default handler, since the .NET
 					// Framework uses shell execute by default.
-					Process.Start(ExternalLinks.TwitterLink);
+					Process.Start(SharedStrings.Strings.TwitterLink);
 				});
 			}
 		}

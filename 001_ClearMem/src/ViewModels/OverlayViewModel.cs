@@ -13,6 +13,7 @@ using ClearMem.Models;
 using ClearMem.Models.Commands;
 using ClearMem.Services;
 using ClearMem.Properties;
+using Settings = ClearMem.Properties.Settings;
 
 namespace ClearMem.ViewModels {
     public class OverlayViewModel : BindableBase, IOverlayViewModel {
@@ -130,7 +131,7 @@ namespace ClearMem.ViewModels {
 
                 // Blocks until the release started by BeginReleaserCommand has finished, so that
                 // command must run first; otherwise the caller and async result are still null.
-                _ = releaserMethodCaller.EndInvoke(releaserAsyncResult);
+                releaserMethodCaller.EndInvoke(releaserAsyncResult);
 
                 // Used memory is read only after the release has finished, so the "after" figure
                 // reflects the freed state.

@@ -60,6 +60,7 @@ namespace ClearMem.Views
             }
 
             mavm.FinalizeReleaserCommand.Execute();
+            VisualStateManager.GoToElementState(MainGrid, "Finalized", true);
         }
 
         private async void FinalizeCompleted(object sender, EventArgs e)

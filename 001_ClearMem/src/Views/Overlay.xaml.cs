@@ -12,12 +12,14 @@ namespace ClearMem.Views {
             // start.
             this.DataContext = ovm;
             InitializeComponent();
+            Loaded += (sender, e) => VisualStateManager.GoToElementState(LayoutRoot, "startup", true);
         }
 
         private void StartupCompleted(object sender, EventArgs e) {
-            // Only the DisplayStates group changes here, so the current ReleaserStates state
-            // stays.
+            // The DisplayStates group changes here; then the run state plays while the memory is
+            // released.
             VisualStateManager.GoToElementState(LayoutRoot, "exit", true);
+            VisualStateManager.GoToElementState(LayoutRoot, "run", true);
         }
 
         // Called when the Run animation is completed.
@@ -29,6 +31,7 @@ namespace ClearMem.Views {
             // Start the finalize sequence.
             if (DataContext is OverlayViewModel ovm)
                 ovm.FinalizeReleaserCommand.Execute(null);
+            VisualStateManager.GoToElementState(LayoutRoot, "finalize", true);
         }
 
         // Called when the overlay has concluded all operations and is ready to close.

@@ -20,6 +20,16 @@ namespace ClearMem.Models.Commands
 		/// </summary>
 		protected DelegateCommand() { }
 
+		public DelegateCommand(Action action)
+			: this(_ => action(), _ => true)
+		{
+		}
+
+		public DelegateCommand(Action<object> action)
+			: this(action, _ => true)
+		{
+		}
+
 		public DelegateCommand(Action<object> action, Func<object, bool> canExecute)
 		{
 			this._Execute = action;
@@ -50,6 +60,11 @@ namespace ClearMem.Models.Commands
 		readonly Func<T, bool> _CanExecute;
 
 		#endregion
+
+		public DelegateCommand(Action<T> action)
+			: this(action, _ => true)
+		{
+		}
 
 		public DelegateCommand(Action<T> action, Func<T, bool> canExecute)
 		{

@@ -4,21 +4,23 @@ using ClearMem.Resources;
 namespace ClearMem.Models.Config {
     internal static class ConfigIO {
         /// <summary>
-        /// An unknown version, including null, returns null instead of throwing, so callers must
-        /// check the result.
+        /// An unknown version returns null instead of throwing, so callers must check the result.
+        /// A null version, given for a file whose root is not a versioned Config element, is read
+        /// as the current format.
         /// </summary>
         internal static IConfigReader Reader(string fileVersion) {
             switch (fileVersion) {
-                case "1.0.0.24": return new ConfigIO_1_0_0_24();
-                case ResourceIDs.Json_ConfigFileVersionCurrent: return new ConfigIO_1_0_0_26();
+                case "1.0.0.24": return new A.XmlConfigReaderWriter();
+                case null:
+                case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
             }
         }
 
         internal static IConfigWriter Writer(string fileVersion) {
             switch (fileVersion) {
-                case "1.0.0.24": return new ConfigIO_1_0_0_24();
-                case ResourceIDs.Json_ConfigFileVersionCurrent: return new ConfigIO_1_0_0_26();
+                case "1.0.0.24": return new A.XmlConfigReaderWriter();
+                case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
             }
         }
