@@ -21,14 +21,12 @@ namespace LiveCharts.Geared
     /// </summary>
     public class GearedValues<T> : ObservableCollection<T>
     {
-        public Quality Quality { get; private set; }
-
         /// <summary>
-        /// Sets the quality the values are drawn with and returns these values.
+        /// Returns these values. The quality is how they are drawn, and the stand-in chart draws
+        /// nothing.
         /// </summary>
         public GearedValues<T> WithQuality(Quality quality)
         {
-            Quality = quality;
             return this;
         }
     }
