@@ -211,9 +211,9 @@ namespace CpuCores.Specs
 				{
 					if (adapter["IPEnabled"] != null)
 					{
-						// Only adapters whose description is exactly "RAS Async Adapter" and that
-						// report IP enabled are listed; both properties must be non-null first.
-						if (adapter["Description"].ToString() == "RAS Async Adapter" &&
+						// Adapters that report IP enabled are listed, except the "RAS Async Adapter"
+						// dial-up pseudo-adapter; both properties must be non-null first.
+						if (adapter["Description"].ToString() != "RAS Async Adapter" &&
 							Convert.ToBoolean(adapter["IPEnabled"]))
 						{
 							lstNics.Add(adapter["Description"].ToString());
@@ -395,9 +395,9 @@ namespace CpuCores.Specs
 
 			foreach (KeyValuePair<string, double> kv in lstStore)
 			{
-				// Divides by 1024 three times and keeps one decimal, e.g. 3221225472 gives
-				// 3221225472 / 1073741824 = 3.0, shown as "[3GHz]".
-				lstProcClockSpeed.Add($"{kv.Key} [{ Math.Round(kv.Value / 1024 / 1024 / 1024, 1) }GHz]");
+				// The speed is in MHz; divides by 1000 and keeps one decimal, e.g. 3600 gives
+				// "[3.6GHz]".
+				lstProcClockSpeed.Add($"{kv.Key} [{ Math.Round(kv.Value / 1000, 1) }GHz]");
 			}
 
 			return lstProcClockSpeed;
