@@ -36,6 +36,25 @@ namespace ClearMem.Tests
             Assert.Equal(new[] { @"C:\Tools\keep.exe" }, loaded.Config.Exclusions.Select(exclusion => exclusion.ExecutablePath));
         }
 
+        [Fact]
+        public void AddRun_ThenSaveAndLoad_KeepsTheNewerFiguresOfAPathRunTwice()
+        {
+            string icon = Touch("game.ico");
+            string exe = Touch("game.exe");
+            var time = new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc);
+
+            var service = new ConfigService();
+            service.AddRun(new Run { Time = time, Path = exe, Icon = icon, Name = "Game", Before = 5000, After = 3000 });
+            service.AddRun(new Run { Time = time.AddHours(1), Path = exe, Icon = icon, Name = "Game", Before = 8000, After = 4000 });
+            service.Save();
+
+            var loaded = new ConfigService();
+            loaded.Load();
+
+            Run game = Assert.Single(loaded.Config.History.Runs);
+            Assert.Equal((time.AddHours(1), 8000L, 4000L), (game.Time, game.Before, game.After));
+        }
+
         [Theory]
         [InlineData(null)]
         [InlineData("not a config file")]

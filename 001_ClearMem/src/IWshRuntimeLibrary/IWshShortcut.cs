@@ -33,6 +33,7 @@ namespace IWshRuntimeLibrary
 			[param: MarshalAs(UnmanagedType.BStr)]
 			set;
 		}
+		void _VtblGap1_4();
 		[DispId(1003)]
 		string IconLocation
 		{
@@ -46,6 +47,7 @@ namespace IWshRuntimeLibrary
 			[param: MarshalAs(UnmanagedType.BStr)]
 			set;
 		}
+		void _VtblGap2_1();
 		[DispId(1005)]
 		string TargetPath
 		{
@@ -59,6 +61,7 @@ namespace IWshRuntimeLibrary
 			[param: MarshalAs(UnmanagedType.BStr)]
 			set;
 		}
+		void _VtblGap3_5();
 
 		/// <summary>
 		/// Changes are written to the shortcut file only when Save runs.

@@ -267,7 +267,7 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Note: {0}.
+        ///   Looks up a localized string similar to Note:.
         /// </summary>
         public static string LogFile_AfterNote {
             get {
@@ -312,7 +312,7 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Process name: {0}.
+        ///   Looks up a localized string similar to Process name:.
         /// </summary>
         public static string LogFile_ProcessName {
             get {
@@ -321,7 +321,7 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RAM used (after): {0}MB.
+        ///   Looks up a localized string similar to RAM used (after):.
         /// </summary>
         public static string LogFile_RamUsedAfter {
             get {
@@ -330,7 +330,7 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RAM used (before): {0}MB.
+        ///   Looks up a localized string similar to RAM used (before):.
         /// </summary>
         public static string LogFile_RamUsedBefore {
             get {
@@ -339,7 +339,7 @@ namespace ClearMem.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Time running: {0}ms.
+        ///   Looks up a localized string similar to Time running:.
         /// </summary>
         public static string LogFile_Runtime {
             get {

@@ -25,9 +25,12 @@ namespace ClearMem.Services
             private set { this._cfg = value; }
         }
 
+        /// <summary>
+        /// Runs are kept newest first, so the first run of each path is its latest.
+        /// </summary>
         public void AddRun(Run run)
         {
-            this.Config.History.Runs.Add(run);
+            this.Config.History.Runs.Insert(0, run);
         }
 
         public void Load()

@@ -149,7 +149,7 @@ namespace ClearMem.ViewModels
                 var runs = Config.History.Runs;
                 // History is grouped by Path, so each target appears once with its newest Time,
                 // newest first. Name, icon and memory values come from the first entry in the
-                // group, not necessarily the newest. A new collection is built on every read, so
+                // group, the newest, as AddRun keeps runs newest first. A new collection is built on every read, so
                 // raising Runs rebuilds the list.
                 return new ObservableCollection<Run>(runs.GroupBy(x => x.Path).Select(g => new { g, z = new Run() {
                     Time = g.Max(x => x.Time),
@@ -429,6 +429,8 @@ namespace ClearMem.ViewModels
         private ImageSource GetIconSource(string icon)
         {
             if (icon == null) throw new ArgumentNullException(nameof(icon));
+            // An empty icon, as a bare Steam link has, gives no image.
+            if (icon.Length == 0) return null;
             // .exe paths have their embedded icon extracted. Anything else is loaded as an image,
             // so it must form an absolute URI.
             if (!Path.GetExtension(icon).Equals(".exe", StringComparison.OrdinalIgnoreCase))

@@ -41,10 +41,10 @@ namespace ClearMem.ViewModels
             _winAPI = winAPIFacade ?? throw new ArgumentNullException(nameof(winAPIFacade));
             _cfgService = cfgService ?? throw new ArgumentNullException(nameof(cfgService));
 
-            // Only an exact, case-sensitive match with Yes turns the option on. A missing value,
-            // No or any other text reads as off.
+            // Only an exact, case-sensitive match with Yes turns the option on. No or any other
+            // text reads as off; a missing value reads as the launcher reads it.
             _useMiniWindow = string.Equals(_settings[SettingKey.UseMiniWindow], SettingValue.Yes, StringComparison.Ordinal);
-            _showWindowByDefault = string.Equals(_settings[SettingKey.ShowSplashByDefault], SettingValue.Yes, StringComparison.Ordinal);
+            _showWindowByDefault = string.Equals(_settings.Get(string.Empty, SettingKey.ShowSplashByDefault, SettingValue.Yes), SettingValue.Yes, StringComparison.Ordinal);
             _exclusions = new ObservableCollection<Exclusion>();
 
             // Attach icons to exclusions
@@ -147,8 +147,8 @@ namespace ClearMem.ViewModels
             }
             catch
             {
-                MessageBoxResult result = MessageBox.Show(TextResources.Error_Title_FailedToSaveSettings,
-                    TextResources.Error_FailedToSaveSettings,
+                MessageBoxResult result = MessageBox.Show(TextResources.Error_FailedToSaveSettings,
+                    TextResources.Error_Title_FailedToSaveSettings,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error,
                     MessageBoxResult.OK);

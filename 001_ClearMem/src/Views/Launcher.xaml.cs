@@ -28,8 +28,8 @@ namespace ClearMem.Views
 
         /// <summary>
         /// Finishes the view model's start, then runs what a desktop shortcut made by
-        /// Utilities.CreateClearmemShortcut asks for: -launch "target" "arguments" or
-        /// -ulaunch &lt;steam id&gt; cleans up, then starts that target.
+        /// Utilities.CreateClearmemShortcut asks for: -launch "target" "arguments",
+        /// -ulaunch &lt;steam id&gt; or a program file's "path" cleans up, then starts that target.
         /// </summary>
         public void FinalizeInitialization()
         {
@@ -43,6 +43,10 @@ namespace ClearMem.Views
             else if (args.Length > 2 && args[1] == "-ulaunch")
             {
                 _viewModel.LaunchCommand.Execute($"steam://rungameid/{args[2]}");
+            }
+            else if (args.Length > 1 && args[1] != "-launch" && args[1] != "-ulaunch")
+            {
+                _viewModel.LaunchCommand.Execute(args[1]);
             }
         }
 
