@@ -149,8 +149,8 @@ namespace ClearMem.ViewModels
                 var runs = Config.History.Runs;
                 // History is grouped by Path, so each target appears once with its newest Time,
                 // newest first. Name, icon and memory values come from the first entry in the
-                // group, the newest, as AddRun keeps runs newest first. A new collection is built on every read, so
-                // raising Runs rebuilds the list.
+                // group, which is the newest, as AddRun keeps runs newest first. A new collection
+                // is built on every read, so raising Runs rebuilds the list.
                 return new ObservableCollection<Run>(runs.GroupBy(x => x.Path).Select(g => new { g, z = new Run() {
                     Time = g.Max(x => x.Time),
                     Name = g.First().Name,
