@@ -101,9 +101,9 @@ namespace ClearMem.Models
                 return;
             }
             IntPtr mainWindowHandle = this.process.MainWindowHandle;
-            // The message is sent synchronously, so this call waits until the target window has
-            // processed it.
-            NativeMethods.SendMessage(mainWindowHandle, 273, (IntPtr)419, IntPtr.Zero);
+            // WM_SYSCOMMAND with SC_MINIMIZE. The message is sent synchronously, so this call waits
+            // until the target window has processed it.
+            NativeMethods.SendMessage(mainWindowHandle, 274, (IntPtr)61472, IntPtr.Zero);
         }
     }
 }

@@ -69,12 +69,21 @@ namespace ClearMem.Services
         {
             try
             {
-                // File.Create replaces any existing file. Exceptions are discarded here, so
-                // callers see no failed write.
-                using (Stream fstream = File.Create(CONFIG_PATH))
+                // The config is written to a temporary file that then takes the place of the
+                // old one, so a failed write leaves the old file whole. Exceptions are discarded
+                // here, so callers see no failed write.
+                using (Stream fstream = File.Create(CONFIG_PATH + ".tmp"))
                 {
                     IConfigWriter writer = ConfigIO.Writer();
                     writer.Write(Config, fstream);
+                }
+                if (File.Exists(CONFIG_PATH))
+                {
+                    File.Replace(CONFIG_PATH + ".tmp", CONFIG_PATH, null);
+                }
+                else
+                {
+                    File.Move(CONFIG_PATH + ".tmp", CONFIG_PATH);
                 }
             }
             catch

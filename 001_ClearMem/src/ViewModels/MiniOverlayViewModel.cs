@@ -190,10 +190,9 @@ namespace ClearMem.ViewModels
                                                       _context.Invoke(() =>
                                                                       {
                                                                           // Only groups whose summed usage dropped are kept,
-                                                                          // but they are ranked by their Before value, not by
-                                                                          // the size of the drop. For example, a group going
-                                                                          // from 300 to 280 ranks above one going from 200 to
-                                                                          // 50.
+                                                                          // ranked by the size of the drop. For example, a
+                                                                          // group going from 200 to 50 ranks above one going
+                                                                          // from 300 to 280.
                                                                           foreach (ProcessStats stat in MemoryService.Stats
                                                                                                                       .GroupBy(s => s.Name)
                                                                                                                       .Select(g => new
@@ -209,7 +208,7 @@ namespace ClearMem.ViewModels
                                                                                                                                                    Path = g.First().Path
                                                                                                                                                }
                                                                                                                                        })
-                                                                                                                      .OrderByDescending(z => z.z.Before)
+                                                                                                                      .OrderByDescending(z => z.z.Before - z.z.After)
                                                                                                                       .Where(z => z.z.Before - z.z.After > 0)
                                                                                                                       .Select(z => z.z)
                                                                                                                       .Take(20))

@@ -163,7 +163,7 @@ namespace ClearMem.ViewModels {
 
                             } into w
                             where w.Before - w.After > 0
-                            orderby w.Before descending
+                            orderby w.Before - w.After descending
                             select w;
 
                     foreach (var item in y.Take(20)) {

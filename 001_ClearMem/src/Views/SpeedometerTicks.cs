@@ -101,12 +101,12 @@ namespace ClearMem.Views
                 return;
             }
 
-            // One tick per twice the interval across the span, for example a span of 270 and an
-            // interval of 5 give 27 ticks.
-            int ticks = (int)Math.Floor(Math.Abs(EndAngle - StartAngle) / (TickInterval * 2));
+            // One tick per interval across the span, for example a span of 270 and an interval of
+            // 5 give 54 ticks.
+            int ticks = (int)Math.Floor(Math.Abs(EndAngle - StartAngle) / TickInterval);
             // Spaces tick start times so the last tick's window, TickVelocity long, starts before
-            // TotalMilliseconds; for example 10000 total, 1000 velocity and 27 ticks give about
-            // 333 ms. With zero ticks this divides by zero, but the loop then never runs.
+            // TotalMilliseconds; for example 10000 total, 1000 velocity and 54 ticks give about
+            // 167 ms. With zero ticks this divides by zero, but the loop then never runs.
             double interval = (TotalMilliseconds - TickVelocity) / ticks;
 
             PathFigureCollection figures = new PathFigureCollection();
