@@ -158,7 +158,7 @@ namespace CpuCores.Specs
 		/// <param name="builder">          [in,out] The builder.</param>
 		private void AppendTwoSpaces(string builderString, ref StringBuilder builder)
 		{
-			builder.AppendFormat("  " + builderString + Environment.NewLine);
+			builder.Append("  " + builderString + Environment.NewLine);
 		}
 		
 		/// <summary>
@@ -580,8 +580,8 @@ namespace CpuCores.Specs
 			CopyMsg.Content = @"Uploading to imgur";
 			CopyMsg.Visibility = Visibility.Visible;
 			ProcessingBar.Visibility = Visibility.Visible;
-			// On failure result holds the exception text; a false return with Success false is
-			// caught by the second check.
+			// A false return means the request failed, and result holds the exception text; an
+			// answer with Success false is caught by the second check.
 			if (!MakeImgurAlbum(cookies, ref albumData, ref result))
 			{
 				MessageBox.Show(result, "Imgur Upload Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -602,53 +602,62 @@ namespace CpuCores.Specs
 					if (File.Exists(image))
 					{
 						CopyMsg.Content = @"Processing image and Posting to Imgur";
-						// The file read and multipart post run on a worker task; code after the
-						// await resumes on the UI thread, so the controls below may be set
-						// directly.
-						await Task.Factory.StartNew(() =>
+						try
 						{
-							var fileInfo = new FileInfo(image);
-							using (var fileStream = new FileStream(fileInfo.FullName, FileMode.Open,
-								FileAccess.Read))
+							// The file read and multipart post run on a worker task; code after the
+							// await resumes on the UI thread, so the controls below may be set
+							// directly.
+							await Task.Factory.StartNew(() =>
 							{
-								var buffer = new byte[fileStream.Length];
-								fileStream.Read(buffer, 0, buffer.Length);
-
-								var formData = new Dictionary<string, object>();
-								formData.Add("album", albumData.Data.NewAlbumId);
-								formData.Add("image",
-									new Utils.FormUpload.FileParameter(buffer, fileInfo.Name,
-										MimeMapping.GetMimeMapping(fileInfo.FullName)));
-
-								using (Stream stream = Utils.FormUpload.MultipartFormDataPost(
-									"https://api.imgur.com",
-									"Mozilla/5.0 AppleWebKit/537.36 (KHTML, like Gecko) Chrome/36.0.1985.125 Safari/537.36",
-									formData, cookies).GetResponseStream())
+								var fileInfo = new FileInfo(image);
+								using (var fileStream = new FileStream(fileInfo.FullName, FileMode.Open,
+									FileAccess.Read))
 								{
-									if (stream != null)
+									var buffer = new byte[fileStream.Length];
+									fileStream.Read(buffer, 0, buffer.Length);
+
+									var formData = new Dictionary<string, object>();
+									formData.Add("album", albumData.Data.NewAlbumId);
+									formData.Add("image",
+										new Utils.FormUpload.FileParameter(buffer, fileInfo.Name,
+											MimeMapping.GetMimeMapping(fileInfo.FullName)));
+
+									using (Stream stream = Utils.FormUpload.MultipartFormDataPost(
+										"https://api.imgur.com",
+										"Mozilla/5.0 AppleWebKit/537.36 (KHTML, like Gecko) Chrome/36.0.1985.125 Safari/537.36",
+										formData, cookies).GetResponseStream())
 									{
-										using (var reader = new StreamReader(stream, Encoding.UTF8))
+										if (stream != null)
 										{
-											var strJson = reader.ReadToEnd();
-											imageDataJson = JsonConvert.DeserializeObject<ImgurImageData>(strJson);
+											using (var reader = new StreamReader(stream, Encoding.UTF8))
+											{
+												var strJson = reader.ReadToEnd();
+												imageDataJson = JsonConvert.DeserializeObject<ImgurImageData>(strJson);
+											}
 										}
 									}
 								}
-							}
-						});
+							});
 
-						// Both branches store the link; only the button-driven path shows the
-						// overlay, the share path just needs the text.
-						if (!external)
-						{
-							ImgurResultsGrid.Visibility = Visibility.Visible;
-							ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
-							_imgurHash = ImgurImageText.Text;
+							// Both branches store the link; only the button-driven path shows the
+							// overlay, the share path just needs the text.
+							if (!external)
+							{
+								ImgurResultsGrid.Visibility = Visibility.Visible;
+								ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
+								_imgurHash = ImgurImageText.Text;
+							}
+							else
+							{
+								ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
+								_imgurHash = ImgurImageText.Text;
+							}
 						}
-						else
+						catch (Exception ex)
 						{
-							ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
-							_imgurHash = ImgurImageText.Text;
+							// A network error or an answer without a link ends here, so the image is
+							// still deleted and the status below still hidden.
+							MessageBox.Show(ex.Message, "Imgur Upload Error", MessageBoxButton.OK, MessageBoxImage.Error);
 						}
 
 						// Clean up our image.
@@ -705,11 +714,11 @@ namespace CpuCores.Specs
 
 		public long ToUnixTimestamp(DateTime target)
 		{
-			// The epoch takes the Kind of target, so a local time counts seconds from local 1970
-			// midnight; e.g. 1970-01-02 00:00 gives 86400. Convert.ToInt64 rounds fractional
-			// seconds to the nearest whole.
-			var date = new DateTime(1970, 1, 1, 0, 0, 0, target.Kind);
-			var unixTimestamp = Convert.ToInt64((target - date).TotalSeconds);
+			// A local time is turned into UTC first, so the seconds count from 1970 midnight UTC;
+			// e.g. 1970-01-02 00:00 UTC gives 86400. Convert.ToInt64 rounds fractional seconds to
+			// the nearest whole.
+			var date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			var unixTimestamp = Convert.ToInt64((target.ToUniversalTime() - date).TotalSeconds);
 
 			return unixTimestamp;
 		}
@@ -747,7 +756,7 @@ namespace CpuCores.Specs
 		/// <param name="albumData">	[in,out] The album data returned by imgur.</param>
 		/// <param name="error">	[in,out] The error message, if any.</param>
 		/// <returns>
-		///     True if it succeeds, false if it fails.
+		///     True if imgur answered, false if the request failed.
 		/// </returns>
 		private bool MakeImgurAlbum(CookieContainer cCookies, ref ImgurAlbumData albumData, ref string error)
 		{
@@ -839,15 +848,15 @@ namespace CpuCores.Specs
 				return false;
 			}
 
-			// A response that deserializes to null, or a non-OK status, returns false with error
-			// left as passed in and albumData unchanged.
+			// A response that deserializes to null leaves albumData unchanged. Either way true is
+			// returned, and the caller checks Success.
 			if (newAlbumData == null)
 			{
-				return false;
+				return true;
 			}
 
 			albumData = newAlbumData;
-			return albumData.Success;
+			return true;
 		}
 
 		/// <summary>
