@@ -848,14 +848,13 @@ namespace CpuCores.Specs
 				return false;
 			}
 
-			// A response that deserializes to null leaves albumData unchanged. Either way true is
-			// returned, and the caller checks Success.
-			if (newAlbumData == null)
+			// A response that deserializes to null leaves albumData unchanged. Either way the
+			// caller checks Success.
+			if (newAlbumData != null)
 			{
-				return true;
+				albumData = newAlbumData;
 			}
 
-			albumData = newAlbumData;
 			return true;
 		}
 

@@ -12,6 +12,11 @@ namespace ClearMem.Services
         /// </summary>
         private const string CONFIG_PATH = "ClearMem.config";
 
+        /// <summary>
+        /// Save writes here first, then puts this file in the config's place.
+        /// </summary>
+        private const string TEMP_PATH = CONFIG_PATH + ".tmp";
+
         private IConfig _cfg;
 
         public ConfigService()
@@ -72,18 +77,18 @@ namespace ClearMem.Services
                 // The config is written to a temporary file that then takes the place of the
                 // old one, so a failed write leaves the old file whole. Exceptions are discarded
                 // here, so callers see no failed write.
-                using (Stream fstream = File.Create(CONFIG_PATH + ".tmp"))
+                using (Stream fstream = File.Create(TEMP_PATH))
                 {
                     IConfigWriter writer = ConfigIO.Writer();
                     writer.Write(Config, fstream);
                 }
                 if (File.Exists(CONFIG_PATH))
                 {
-                    File.Replace(CONFIG_PATH + ".tmp", CONFIG_PATH, null);
+                    File.Replace(TEMP_PATH, CONFIG_PATH, null);
                 }
                 else
                 {
-                    File.Move(CONFIG_PATH + ".tmp", CONFIG_PATH);
+                    File.Move(TEMP_PATH, CONFIG_PATH);
                 }
             }
             catch
