@@ -10,7 +10,7 @@ namespace ClearMem.Models.Config {
         /// </summary>
         internal static IConfigReader Reader(string fileVersion) {
             switch (fileVersion) {
-                case "1.0.0.24": return new A.XmlConfigReaderWriter();
+                case "1.0.0.24": return new Features.Config.XmlConfigReaderWriter();
                 case null:
                 case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
@@ -19,7 +19,7 @@ namespace ClearMem.Models.Config {
 
         internal static IConfigWriter Writer(string fileVersion) {
             switch (fileVersion) {
-                case "1.0.0.24": return new A.XmlConfigReaderWriter();
+                case "1.0.0.24": return new Features.Config.XmlConfigReaderWriter();
                 case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
             }

@@ -1,4 +1,4 @@
-namespace A
+namespace ClearMem.Features.Config
 {
     using System;
     using System.Collections.Generic;
