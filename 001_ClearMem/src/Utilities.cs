@@ -135,8 +135,8 @@ namespace ClearMem
 
             string shortcutName = $"{Path.GetFileNameWithoutExtension(sc.Path)} with ClearMem";
 
-            string startMenuPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            string shortCutLinkFilePath = Path.Combine(startMenuPath, $"{shortcutName}.lnk");
+            string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            string shortCutLinkFilePath = Path.Combine(desktopPath, $"{shortcutName}.lnk");
             string clearMem = Assembly.GetExecutingAssembly().Location;
 
             string targetAddress = string.Empty;

@@ -19,7 +19,7 @@ namespace ClearMem.Models
         /// Fraction freed: Before 200 and After 50 gives 0.75. A zero Before gives NaN or negative
         /// infinity.
         /// </summary>
-        public double Saved => 1 - ((double)After / (double)Before);
+        public double Saved => 1 - ((double)After / Before);
         public long Difference => Before - After;
 
 

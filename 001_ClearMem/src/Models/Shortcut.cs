@@ -102,10 +102,9 @@ namespace ClearMem.Models
                                 Icon = mtch.Groups[2].Value;
                                 break;
                             case "IconIndex":
-                                string boost = mtch.Groups[2].Value;
                                 // A non-numeric index is ignored and IconIndex keeps its previous
                                 // value.
-                                if (int.TryParse(boost, out int index))
+                                if (int.TryParse(mtch.Groups[2].Value, out int index))
                                 {
                                     IconIndex = index;
                                 }

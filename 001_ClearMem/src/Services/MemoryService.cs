@@ -23,7 +23,7 @@ namespace ClearMem.Services
         // The memory found available at the start of the operation.
         private long _memoryBefore;
         // The collection of processes modified during the last cleanup operation.
-        private readonly ICollection<ProcessStats> _openSaved = new List<ProcessStats>();
+        private readonly ICollection<ProcessStats> _stats = new List<ProcessStats>();
 
         // Exception processes.
         private readonly string[] _bloated = { "mscorsvw", "taskhostw" };
@@ -69,7 +69,7 @@ namespace ClearMem.Services
         ///
         /// Class constructor.
         ///
-        public MemoryService(IWinAPIFacade winApiService, IProcessService procsvcService, IConfigService configService)
+        public MemoryService(IWinAPIFacade winApiService, IProcessService processService, IConfigService configService)
         {
             if (winApiService == null)
             {
@@ -78,12 +78,12 @@ namespace ClearMem.Services
 
             _winApiService = winApiService;
 
-            if (procsvcService == null)
+            if (processService == null)
             {
-                throw new ArgumentNullException(nameof(procsvcService));
+                throw new ArgumentNullException(nameof(processService));
             }
 
-            _processService = procsvcService;
+            _processService = processService;
 
             _configService = configService ?? throw new ArgumentNullException(nameof(configService));
 
@@ -106,7 +106,7 @@ namespace ClearMem.Services
             private set => _startTime = value;
         }
 
-        public ICollection<ProcessStats> Stats => _openSaved;
+        public ICollection<ProcessStats> Stats => _stats;
 
         ///
         /// Gets a collection of executable file paths corresponding to the collection of currently
@@ -205,7 +205,7 @@ namespace ClearMem.Services
             }
 
             // Flush modified list first.
-            var result = _winApiService.FlushModifiedList();
+            _winApiService.FlushModifiedList();
 
             // Purge standby list.
             _winApiService.PurgeStandbyList();

@@ -86,10 +86,10 @@ namespace ClearMem.Services
                 // Unlocks only when the current state was read and is still locked.
                 if (success && !unlocked)
                 {
-                    bool result = SteamUserStats.SetAchievement(attr.ID);
+                    SteamUserStats.SetAchievement(attr.ID);
                 }
 
-                bool store = SteamUserStats.StoreStats();
+                SteamUserStats.StoreStats();
             }
             catch
             {

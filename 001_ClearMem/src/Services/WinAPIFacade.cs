@@ -137,8 +137,8 @@ namespace ClearMem.Services
                     // On input this is the capacity in characters; on output it is the number of
                     // characters written. A path longer than 1024 characters makes the query fail
                     // and returns an empty string.
-                    int authemblySize = stringBuilder.Capacity;
-                    if (QueryFullProcessImageName(processHandle, 0, stringBuilder, out authemblySize))
+                    int size = stringBuilder.Capacity;
+                    if (QueryFullProcessImageName(processHandle, 0, stringBuilder, out size))
                     {
                         return stringBuilder.ToString();
                     }
@@ -189,9 +189,7 @@ namespace ClearMem.Services
                                         out var baseAddress, out var regionSize, out var memoryList, out var entryCount, out buffer) != 0)
                     return false;
 
-                bool valid = !IsBadReadPtr(memoryList);
-
-                if (!valid)
+                if (IsBadReadPtr(memoryList))
                     return false;
 
                 PSAPI_WORKING_SET_EX_INFORMATION wsInfo = new PSAPI_WORKING_SET_EX_INFORMATION();
@@ -201,12 +199,10 @@ namespace ClearMem.Services
                 for (int i = 0; i < (long)wsInfo.NumberOfEntries; i++)
                 {
                     IntPtr ptrEx;
-                    bool bRetValue = GetWsChanges(memoryList, i, out ptrEx);
-                    if (bRetValue)
+                    if (GetWsChanges(memoryList, i, out ptrEx))
                     {
                         var wsEx = (PSAPI_WORKING_SET_EX_BLOCK)Marshal.PtrToStructure(ptrEx, typeof(PSAPI_WORKING_SET_EX_BLOCK));
-                        var info = wsEx.Block.Status;
-                        if ((byte)info == 0x0)
+                        if (wsEx.Block.Status == WORKING_SET_BLOCK_STATUS.Valid)
                         {
                             if (wsEx.Flags.HasFlag(PSAPI_WORKING_SET_EX_MEMORY_ATTRIBUTES.ATTR_SHARED) ||
                                 wsEx.Flags.HasFlag(PSAPI_WORKING_SET_EX_MEMORY_ATTRIBUTES.ATTR_PRIVATE))
@@ -222,7 +218,7 @@ namespace ClearMem.Services
                     }
                 }
                 // Entries are counted separately, so one entry can supply the shared or private
-                // flag and another the share-protection flag; only entries with a zero status are
+                // flag and another the share-protection flag; only entries with a Valid status are
                 // counted.
                 return bCanWriteOut && bCanViewOut;
             }
@@ -328,12 +324,9 @@ namespace ClearMem.Services
 
                 // The token handle needs AdjustPrivileges access, which is why it was opened with
                 // that level.
-                int retVal = AdjustTokenPrivileges(tokenHandle.Token, false, ref privileges, 0, IntPtr.Zero, IntPtr.Zero) ? 1 : 0;
-
-                if (retVal == 0)
+                if (!AdjustTokenPrivileges(tokenHandle.Token, false, ref privileges, 0, IntPtr.Zero, IntPtr.Zero))
                 {
-                    int error = Marshal.GetLastWin32Error();
-                    return error;
+                    return Marshal.GetLastWin32Error();
                 }
 
                 return 0;

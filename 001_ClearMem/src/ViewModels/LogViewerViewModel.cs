@@ -25,7 +25,7 @@ namespace ClearMem.ViewModels
             }
             catch
             {
-                MessageBoxResult result = MessageBox.Show(TextResources.Error_CannotReadClearMemTxt, TextResources.Error_Title_ErrorReadingClearMem, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(TextResources.Error_CannotReadClearMemTxt, TextResources.Error_Title_ErrorReadingClearMem, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
         }

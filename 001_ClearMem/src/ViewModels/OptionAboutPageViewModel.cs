@@ -23,7 +23,7 @@ namespace ClearMem.ViewModels
 		/// <summary>
 		/// Stores the inverted setting: true means the main window is not shown at startup.
 		/// </summary>
-		bool _showWindowByDefault;
+		bool _doNotShowWindowByDefault;
 		Action _finishInteraction;
 
 		#endregion
@@ -64,8 +64,8 @@ namespace ClearMem.ViewModels
 
 		public bool DoNotShowWindowByDefault
 		{
-			get { return _showWindowByDefault; }
-			set { SetProperty(ref _showWindowByDefault, value); }
+			get { return _doNotShowWindowByDefault; }
+			set { SetProperty(ref _doNotShowWindowByDefault, value); }
 		}
 
 		public INotification Notification

@@ -87,7 +87,7 @@ namespace ClearMem.ViewModels
             get => _memoryCompressionEnabled;
             set
             {
-                bool purposeless = SetProperty(ref _memoryCompressionEnabled, value);
+                SetProperty(ref _memoryCompressionEnabled, value);
             }
         }
 
@@ -96,7 +96,7 @@ namespace ClearMem.ViewModels
             get => _showWindowByDefault;
             set
             {
-                bool purposeless = SetProperty(ref _showWindowByDefault, value);
+                SetProperty(ref _showWindowByDefault, value);
                 _settings[SettingKey.ShowSplashByDefault] = value ? SettingValue.Yes : SettingValue.No;
             }
         }
@@ -106,7 +106,7 @@ namespace ClearMem.ViewModels
             get => _memoryCompressionAllowed;
             set
             {
-                bool purposeless = SetProperty(ref _memoryCompressionAllowed, value);
+                SetProperty(ref _memoryCompressionAllowed, value);
             }
         }
 
@@ -121,7 +121,7 @@ namespace ClearMem.ViewModels
             get => _exclusions;
             set
             {
-                bool purposeless = SetProperty(ref _exclusions, value);
+                SetProperty(ref _exclusions, value);
             }
         }
 
@@ -130,7 +130,7 @@ namespace ClearMem.ViewModels
             get => _currentExclusion;
             set
             {
-                bool purposeless = SetProperty(ref _currentExclusion, value);
+                SetProperty(ref _currentExclusion, value);
             }
         }
 
@@ -147,7 +147,7 @@ namespace ClearMem.ViewModels
             }
             catch
             {
-                MessageBoxResult result = MessageBox.Show(TextResources.Error_FailedToSaveSettings,
+                MessageBox.Show(TextResources.Error_FailedToSaveSettings,
                     TextResources.Error_Title_FailedToSaveSettings,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error,
@@ -220,7 +220,7 @@ namespace ClearMem.ViewModels
             {
                 // If nothing is selected, CurrentExclusion is null. Remove then returns false and
                 // the list stays unchanged.
-                bool purposeless = this.Exclusions.Remove(this.CurrentExclusion);
+                this.Exclusions.Remove(this.CurrentExclusion);
             }
             catch
             {

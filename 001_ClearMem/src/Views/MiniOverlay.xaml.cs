@@ -54,12 +54,12 @@ namespace ClearMem.Views
             // The flag is set before the type check, so a later RunCompleted is ignored even when
             // no finalize ran.
             _finalizeStarted = true;
-            if (!(DataContext is MiniOverlayViewModel mavm))
+            if (!(DataContext is MiniOverlayViewModel viewModel))
             {
                 return;
             }
 
-            mavm.FinalizeReleaserCommand.Execute();
+            viewModel.FinalizeReleaserCommand.Execute();
             VisualStateManager.GoToElementState(MainGrid, "Finalized", true);
         }
 
@@ -67,11 +67,11 @@ namespace ClearMem.Views
         {
             if (DataContext != null)
             {
-                if (DataContext is MiniOverlayViewModel mavm &&
-                    mavm.FinishCommand != null)
+                if (DataContext is MiniOverlayViewModel viewModel &&
+                    viewModel.FinishCommand != null)
                 {
                     // Awaited so the finish work completes before the dialog closes.
-                    await mavm.FinishCommand.ExecuteAsync();
+                    await viewModel.FinishCommand.ExecuteAsync();
                 }
             }
 

@@ -129,8 +129,7 @@ namespace ClearMem.Views
                     continue;
                 }
 
-                PathFigure figure = CreateTickFigure(i, 1 * InnerRadius, 1 * OuterRadius);
-                figures.Add(figure);
+                figures.Add(CreateTickFigure(i, InnerRadius, OuterRadius));
             }
 
             path = new PathGeometry(figures);
