@@ -120,7 +120,7 @@ namespace ClearMem.ViewModels
             _previewProcessesMethodCaller = MemoryService.GetCurrentProcessStats;
 
             // Execute the GetCurrentProcessStats method asynchronously.
-            IAsyncResult result = _previewProcessesMethodCaller.BeginInvoke(
+            _previewProcessesMethodCaller.BeginInvoke(
                 asyncResult =>
                 {
                     // This is the call back method.
@@ -128,7 +128,7 @@ namespace ClearMem.ViewModels
                     // This callback runs on a thread-pool thread. The exchanged value is
                     // discarded; the exchange only publishes MemoryService.MemoryBefore into the
                     // backing field before the change is raised.
-                    long before = Interlocked.Exchange(ref _beforeMemory, MemoryService.MemoryBefore);
+                    Interlocked.Exchange(ref _beforeMemory, MemoryService.MemoryBefore);
                     RaisePropertyChanged(nameof(BeforeMemory));
                     _context.Invoke(() =>
                                        {
@@ -139,20 +139,16 @@ namespace ClearMem.ViewModels
                                            // the 20 largest rows by Before are kept.
                                            foreach (ProcessStats stat in processStats
                                                                          .GroupBy(s => s.Name)
-                                                                         .Select(g => new
+                                                                         .Select(g => new ProcessStats
                                                                                           {
-                                                                                              g.Key,
-                                                                                              z = new ProcessStats
-                                                                                                      {
-                                                                                                          Name = g.Key,
-                                                                                                          Before = g.Sum(s => s.Before),
-                                                                                                          After = g.Sum(s => s.After),
-                                                                                                          Icon = g.First().Icon,
-                                                                                                          Id = g.First().Id,
-                                                                                                          Path = g.First().Path
-                                                                                                      }
+                                                                                              Name = g.Key,
+                                                                                              Before = g.Sum(s => s.Before),
+                                                                                              After = g.Sum(s => s.After),
+                                                                                              Icon = g.First().Icon,
+                                                                                              Id = g.First().Id,
+                                                                                              Path = g.First().Path
                                                                                           })
-                                                                         .OrderByDescending(z => z.z.Before).Select(z => z.z)
+                                                                         .OrderByDescending(s => s.Before)
                                                                          .Take(20))
                                            {
                                                // The ObservableCollection is changed only inside
@@ -177,15 +173,15 @@ namespace ClearMem.ViewModels
                                                       // Used memory is measured only after the release has
                                                       // finished.
                                                       MemoryService.MemoryAfter = (long)_winApi.GetUsedSystemMemory();
-                                                      long before = Interlocked.Exchange(ref _beforeMemory, MemoryService.MemoryBefore);
-                                                      long after = Interlocked.Exchange(ref _afterMemory, MemoryService.MemoryAfter);
+                                                      Interlocked.Exchange(ref _beforeMemory, MemoryService.MemoryBefore);
+                                                      Interlocked.Exchange(ref _afterMemory, MemoryService.MemoryAfter);
                                                       RaisePropertyChanged(nameof(BeforeMemory));
                                                       RaisePropertyChanged(nameof(AfterMemory));
                                                       // Reads the properties just updated above. For
                                                       // example, 6000 before and 4500 after gives 1500.
                                                       // The result is negative if usage grew during the
                                                       // release.
-                                                      long released = Interlocked.Exchange(ref _released, BeforeMemory - AfterMemory);
+                                                      Interlocked.Exchange(ref _released, BeforeMemory - AfterMemory);
                                                       RaisePropertyChanged(nameof(ReleasedMemory));
                                                       _context.Invoke(() =>
                                                                       {
@@ -195,22 +191,17 @@ namespace ClearMem.ViewModels
                                                                           // from 300 to 280.
                                                                           foreach (ProcessStats stat in MemoryService.Stats
                                                                                                                       .GroupBy(s => s.Name)
-                                                                                                                      .Select(g => new
+                                                                                                                      .Select(g => new ProcessStats
                                                                                                                                        {
-                                                                                                                                           g.Key,
-                                                                                                                                           z = new ProcessStats
-                                                                                                                                               {
-                                                                                                                                                   Name = g.Key,
-                                                                                                                                                   Before = g.Sum(s => s.Before),
-                                                                                                                                                   After = g.Sum(s => s.After),
-                                                                                                                                                   Icon = g.First().Icon,
-                                                                                                                                                   Id = g.First().Id,
-                                                                                                                                                   Path = g.First().Path
-                                                                                                                                               }
+                                                                                                                                           Name = g.Key,
+                                                                                                                                           Before = g.Sum(s => s.Before),
+                                                                                                                                           After = g.Sum(s => s.After),
+                                                                                                                                           Icon = g.First().Icon,
+                                                                                                                                           Id = g.First().Id,
+                                                                                                                                           Path = g.First().Path
                                                                                                                                        })
-                                                                                                                      .OrderByDescending(z => z.z.Before - z.z.After)
-                                                                                                                      .Where(z => z.z.Before - z.z.After > 0)
-                                                                                                                      .Select(z => z.z)
+                                                                                                                      .OrderByDescending(s => s.Before - s.After)
+                                                                                                                      .Where(s => s.Before - s.After > 0)
                                                                                                                       .Take(20))
                                                                           {
                                                                               HighestSavings.Add(stat);

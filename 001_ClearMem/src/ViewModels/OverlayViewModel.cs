@@ -100,23 +100,23 @@ namespace ClearMem.ViewModels {
                         // Processes sharing a name become one row with summed Before and After,
                         // e.g. three processes using 100, 200 and 300 show as 600. Icon, Id and
                         // Path come from the first process in the group.
-                        var y = from x in stats
-                                group x by x.Name into z
+                        var rows = from stat in stats
+                                group stat by stat.Name into sameName
                                 select new ProcessStats {
-                                    Name = z.Key,
-                                    Before = z.Sum(c => c.Before),
-                                    After = z.Sum(c => c.After),
-                                    Icon = z.First().Icon,
-                                    Id = z.First().Id,
-                                    Path = z.First().Path
+                                    Name = sameName.Key,
+                                    Before = sameName.Sum(c => c.Before),
+                                    After = sameName.Sum(c => c.After),
+                                    Icon = sameName.First().Icon,
+                                    Id = sameName.First().Id,
+                                    Path = sameName.First().Path
 
-                                } into w
-                                orderby w.Before descending
-                                select w;
+                                } into row
+                                orderby row.Before descending
+                                select row;
 
                         // Only the 20 largest groups are shown; fewer items are added if fewer
                         // exist.
-                        foreach (var item in y.Take(20)) {
+                        foreach (var item in rows.Take(20)) {
                             BeforeProcesses.Add(item);
                         }
 
@@ -151,22 +151,22 @@ namespace ClearMem.ViewModels {
 
                 context.Invoke(() => {
 
-                    var y = from x in MemoryService.Stats
-                            group x by x.Name into z
+                    var rows = from stat in MemoryService.Stats
+                            group stat by stat.Name into sameName
                             select new ProcessStats {
-                                Name = z.Key,
-                                Before = z.Sum(c => c.Before),
-                                After = z.Sum(c => c.After),
-                                Icon = z.First().Icon,
-                                Id = z.First().Id,
-                                Path = z.First().Path
+                                Name = sameName.Key,
+                                Before = sameName.Sum(c => c.Before),
+                                After = sameName.Sum(c => c.After),
+                                Icon = sameName.First().Icon,
+                                Id = sameName.First().Id,
+                                Path = sameName.First().Path
 
-                            } into w
-                            where w.Before - w.After > 0
-                            orderby w.Before - w.After descending
-                            select w;
+                            } into row
+                            where row.Before - row.After > 0
+                            orderby row.Before - row.After descending
+                            select row;
 
-                    foreach (var item in y.Take(20)) {
+                    foreach (var item in rows.Take(20)) {
                         this.highestSavings.Add(item);
                     }
 
