@@ -42,8 +42,6 @@ namespace ClearMem.ViewModels
 {
     public class LauncherViewModel : BindableBase, ILauncherViewModel
     {
-        private const string SHOWSPLASHBYDEFAULT = "showSplashByDefault";
-        private const string USEWINDOWEDMODE = "useWindowedMode";
         private readonly Queue<long> averagingData = new Queue<long>();
         private readonly ISteamManager _steamManager;
         private readonly IWinAPIFacade winapi;
@@ -141,7 +139,7 @@ namespace ClearMem.ViewModels
             set => SetProperty(ref _runCount, value);
         }
 
-        private readonly int MAX_CONFIGURATIONS = 100;
+        private readonly int MAX_CHART_VALUES = 100;
         public ObservableCollection<Run> Runs
         {
             get
@@ -151,7 +149,7 @@ namespace ClearMem.ViewModels
                 // newest first. Name, icon and memory values come from the first entry in the
                 // group, which is the newest, as AddRun keeps runs newest first. A new collection
                 // is built on every read, so raising Runs rebuilds the list.
-                return new ObservableCollection<Run>(runs.GroupBy(x => x.Path).Select(g => new { g, z = new Run() {
+                return new ObservableCollection<Run>(runs.GroupBy(x => x.Path).Select(g => new Run() {
                     Time = g.Max(x => x.Time),
                     Name = g.First().Name,
                     Path = g.First().Path,
@@ -159,7 +157,7 @@ namespace ClearMem.ViewModels
                     Before = g.First().Before,
                     After = g.First().After,
                     IconImage = GetIconSource(g.First().Icon)
-                } }).OrderByDescending(entry => entry.z.Time).Select(entry => entry.z));
+                }).OrderByDescending(run => run.Time));
             }
         }
 
@@ -183,7 +181,7 @@ namespace ClearMem.ViewModels
         {
             // Only the exact, case-sensitive string "true" opens the options window. A missing
             // setting counts as "true".
-            if (settings.Get(string.Empty, SHOWSPLASHBYDEFAULT, "true").Equals("true", StringComparison.Ordinal))
+            if (settings.Get(string.Empty, SettingKey.ShowSplashByDefault, SettingValue.Yes).Equals(SettingValue.Yes, StringComparison.Ordinal))
             {
                 eventAggregator.GetEvent<OpenDialogEvent>().Publish(provider.Resolve<OptionsWindow>());
             }
@@ -200,12 +198,12 @@ namespace ClearMem.ViewModels
             var averagingNumber = (int)Math.Floor(Settings.Default.MemoryAveragingTime.TotalSeconds / Settings.Default.MemoryRefreshInterval.TotalSeconds);
             while (averagingData.Count > averagingNumber)
                 averagingData.Dequeue();
-            // The chart keeps at most MAX_CONFIGURATIONS (100) points. Removing the first value
+            // The chart keeps at most MAX_CHART_VALUES (100) points. Removing the first value
             // drops the oldest reading, and Remove takes the first equal value, which is that same
             // one.
-            while (Values.Count >= MAX_CONFIGURATIONS)
+            while (Values.Count >= MAX_CHART_VALUES)
                 Values.Remove(Values.DefaultIfEmpty(0).FirstOrDefault());
-            if (Values.Count < MAX_CONFIGURATIONS)
+            if (Values.Count < MAX_CHART_VALUES)
                 Values.Add(CurrentRAM);
         }
 
@@ -238,23 +236,19 @@ namespace ClearMem.ViewModels
         {
             // The stored Path is re-parsed, and the new history entry records the resolved target
             // rather than the shortcut file.
-            var lo = ParseAppId(previous.Path, out var exe, out var icon, out var name);
+            var launchOption = ParseAppId(previous.Path, out var exe, out var icon, out var name);
             var dt = DateTime.UtcNow;
             long before;
             long updated;
             // Only "true", stored when the Settings window's mini overlay box is ticked, selects
             // MiniOverlay. A missing setting or any other value uses the full Overlay.
-            if (!settings.Get(string.Empty, USEWINDOWEDMODE, "false").Equals("true", StringComparison.Ordinal))
+            if (!settings.Get(string.Empty, SettingKey.UseMiniWindow, SettingValue.No).Equals(SettingValue.Yes, StringComparison.Ordinal))
             {
-                var a = useOverlay(lo);
-                before = a.Item1;
-                updated = a.Item2;
+                (before, updated) = useOverlay(launchOption);
             }
             else
             {
-                var a = useMiniOverlay(lo);
-                before = a.Item1;
-                updated = a.Item2;
+                (before, updated) = useMiniOverlay(launchOption);
             }
 
             // Abs counts a rise in used memory the same as a fall. A cancelled dialog returns -1
@@ -272,21 +266,17 @@ namespace ClearMem.ViewModels
 
         private void LaunchCommandExec(string path)
         {
-            var lo = ParseAppId(path, out var exe, out var icon, out var name);
+            var launchOption = ParseAppId(path, out var exe, out var icon, out var name);
             var dt = DateTime.UtcNow;
             long before;
             long updated;
-            if (!settings.Get(string.Empty, USEWINDOWEDMODE, "false").Equals("true", StringComparison.Ordinal))
+            if (!settings.Get(string.Empty, SettingKey.UseMiniWindow, SettingValue.No).Equals(SettingValue.Yes, StringComparison.Ordinal))
             {
-                var a = useOverlay(lo);
-                before = a.Item1;
-                updated = a.Item2;
+                (before, updated) = useOverlay(launchOption);
             }
             else
             {
-                var a = useMiniOverlay(lo);
-                before = a.Item1;
-                updated = a.Item2;
+                (before, updated) = useMiniOverlay(launchOption);
             }
             var gain = Math.Abs(before - updated);
             RegisterAchievement(gain);
@@ -363,12 +353,12 @@ namespace ClearMem.ViewModels
             icon = Environment.ExpandEnvironmentVariables(icon);
             try
             {
-                var path2 = Path.GetFileName(exe);
+                var fileName = Path.GetFileName(exe);
                 // Lookup is by file name only and case-sensitive, so keys must match the exact
                 // file name casing. GetFileName throws on invalid path characters, which leaves
                 // the name unchanged.
-                if (ExeProdOverrideDict.ContainsKey(path2))
-                    name = ExeProdOverrideDict[path2];
+                if (ExeProdOverrideDict.ContainsKey(fileName))
+                    name = ExeProdOverrideDict[fileName];
             }
             catch
             {
@@ -439,35 +429,34 @@ namespace ClearMem.ViewModels
         }
 
         /// <summary>
-        /// Thresholds are in bytes with binary units, e.g. 8.589934592E9 = 8 × 1024³ and 524288000
-        /// = 500 × 1024². The checks are strict and not exclusive, so a 3.5 GiB gain adds every
-        /// achievement from Cleared3GB down to Cleared50MB.
+        /// Thresholds are in bytes with binary units. The checks are strict and not exclusive, so a
+        /// 3.5 GiB gain adds every achievement from Cleared3GB down to Cleared50MB.
         /// </summary>
         private void RegisterAchievement(long savedSpace)
         {
-            if (savedSpace > 8.589934592E9)
+            if (savedSpace > 8 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared8GB);
-            if (savedSpace > 7.516192768E9)
+            if (savedSpace > 7 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared7GB);
-            if (savedSpace > 6.442450944E9)
+            if (savedSpace > 6 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared6GB);
-            if (savedSpace > 5.36870912E9)
+            if (savedSpace > 5 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared5GB);
-            if (savedSpace > 4.294967296E9)
+            if (savedSpace > 4 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared4GB);
-            if (savedSpace > 3.221225472E9)
+            if (savedSpace > 3 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared3GB);
-            if (savedSpace > 2.147483648E9)
+            if (savedSpace > 2 * Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared2GB);
-            if (savedSpace > 1.073741824E9)
+            if (savedSpace > Utilities.Gigabyte)
                 _steamManager.AddAchievement(Achievement.Cleared1GB);
-            if (savedSpace > 524288000)
+            if (savedSpace > 500 * Utilities.Megabyte)
                 _steamManager.AddAchievement(Achievement.Cleared500MB);
-            if (savedSpace > 262144000)
+            if (savedSpace > 250 * Utilities.Megabyte)
                 _steamManager.AddAchievement(Achievement.Cleared250MB);
-            if (savedSpace > 104857600)
+            if (savedSpace > 100 * Utilities.Megabyte)
                 _steamManager.AddAchievement(Achievement.Cleared100MB);
-            if (savedSpace > 52428800)
+            if (savedSpace > 50 * Utilities.Megabyte)
                 _steamManager.AddAchievement(Achievement.Cleared50MB);
         }
 

@@ -39,7 +39,7 @@ namespace ClearMem.Models.Converters
 
             // Divides by 2^30, so 1610612736 bytes gives "1.50 GB". This uses the current thread
             // culture, not the culture argument.
-            return string.Format("{0:0.00} GB", number / 1073741824.0);
+            return string.Format("{0:0.00} GB", number / Utilities.Gigabyte);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace ClearMem.Models.Converters
             // Two conditions in the ternary.
 
             // If the amount of bytes is less than 2,097,152 (in otherwords, if the amount of bytes is less than 2MB)
-            return ((double)number < (2 * (Math.Pow(2, 20)))) ? TextResources.MainScreen_Negligible :
+            return (number < 2 * Utilities.Megabyte) ? TextResources.MainScreen_Negligible :
                 // Last but not least, if all other conditions are not met, we return the actual readable bytes in gigabytes or less.
                 Utilities.GetBytesReadable(number);
         }
