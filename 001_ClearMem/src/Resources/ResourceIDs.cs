@@ -8,6 +8,6 @@ namespace ClearMem.Resources
         /// <summary>
         /// The version of the config format that is written now (root ConfigReboot).
         /// </summary>
-        internal const string Json_ConfigFileVersionCurrent = Features.Config.ConfigIo.FileVersion;
+        internal const string ConfigFileVersionCurrent = Features.Config.ConfigIo.FileVersion;
     }
 }

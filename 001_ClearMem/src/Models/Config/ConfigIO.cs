@@ -12,7 +12,7 @@ namespace ClearMem.Models.Config {
             switch (fileVersion) {
                 case "1.0.0.24": return new Features.Config.XmlConfigReaderWriter();
                 case null:
-                case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
+                case ResourceIDs.ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
             }
         }
@@ -20,7 +20,7 @@ namespace ClearMem.Models.Config {
         internal static IConfigWriter Writer(string fileVersion) {
             switch (fileVersion) {
                 case "1.0.0.24": return new Features.Config.XmlConfigReaderWriter();
-                case ResourceIDs.Json_ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
+                case ResourceIDs.ConfigFileVersionCurrent: return new Features.Config.ConfigIo();
                 default: return null;
             }
         }
@@ -29,7 +29,7 @@ namespace ClearMem.Models.Config {
         /// Saving always uses the current file version format, whatever version was read.
         /// </summary>
         internal static IConfigWriter Writer() {
-            return Writer(ResourceIDs.Json_ConfigFileVersionCurrent);
+            return Writer(ResourceIDs.ConfigFileVersionCurrent);
         }
     }
 }
