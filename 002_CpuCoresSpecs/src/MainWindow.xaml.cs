@@ -27,9 +27,9 @@ namespace CpuCores.Specs
 		private const string KARCH32 = "32-bit";                     // OS name for a 32-bit OS
 
 		/// <summary>
-		/// Holds the full album link, not just the hash; a non-empty value stops further uploads.
+		/// The full album link once an upload has worked; a non-empty value stops further uploads.
 		/// </summary>
-		private string _imgurHash;
+		private string _imgurLink;
 
 		/// <summary>
 		///     Constructor for the main window.
@@ -244,10 +244,8 @@ namespace CpuCores.Specs
 			foreach (var taskObject in search.Get())
 			{
 				string tmpString = taskObject["DeviceID"].ToString();
-				string oldString = @"\";
-				string newString = @"\\";
 				// Backslashes are doubled so the ID can sit inside a WQL string.
-				tmpString = tmpString.Replace(oldString, newString);
+				tmpString = tmpString.Replace(@"\", @"\\");
 				var subStr = tmpString.Split('=');
 				// Takes the text after the first '='; an ID without one throws on this index.
 				tmpString = subStr[1];
@@ -332,13 +330,10 @@ namespace CpuCores.Specs
 
 			List<KeyValuePair<string, double>> lstStore = new List<KeyValuePair<string, double>>();
 
-			int counter = 0;
 			foreach (var mgmtObj in GetManagementClassProperties("Win32_Processor"))
 			{
 				var curSpeed = Convert.ToDouble(mgmtObj["MaxClockSpeed"]);
 				lstStore.Add(new KeyValuePair<string, double>(mgmtObj["Caption"].ToString(), curSpeed));
-
-				++counter;
 			}
 
 			if (lstStore.Count == 1)
@@ -510,7 +505,7 @@ namespace CpuCores.Specs
 				var result = saveFileDialog.ShowDialog();
 				// A cancelled dialog leaves imgPath empty, so nothing is written and an empty
 				// string is returned.
-				if (result != null && ((bool) result && result != null))
+				if (result == true)
 				{
 					imgPath = saveFileDialog.FileName;
 				}
@@ -562,7 +557,7 @@ namespace CpuCores.Specs
 		{
 			// Once a link exists, later calls reuse it and never upload again; only the
 			// non-external path shows the overlay.
-			if (!string.IsNullOrEmpty(_imgurHash))
+			if (!string.IsNullOrEmpty(_imgurLink))
 			{
 				if (!external)
 				{
@@ -645,12 +640,12 @@ namespace CpuCores.Specs
 							{
 								ImgurResultsGrid.Visibility = Visibility.Visible;
 								ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
-								_imgurHash = ImgurImageText.Text;
+								_imgurLink = ImgurImageText.Text;
 							}
 							else
 							{
 								ImgurImageText.Text = @"https://imgur.com/a/" + imageDataJson.Data.Hash;
-								_imgurHash = ImgurImageText.Text;
+								_imgurLink = ImgurImageText.Text;
 							}
 						}
 						catch (Exception ex)
@@ -665,7 +660,7 @@ namespace CpuCores.Specs
 					}
 					else
 					{
-						MessageBoxResult tmpResult = MessageBox.Show("Unable to save image.  Please contact the developer to resolve this issue.",
+						MessageBox.Show("Unable to save image.  Please contact the developer to resolve this issue.",
 							"Imgur Upload Error",
 							MessageBoxButton.OK,
 							MessageBoxImage.Error);
@@ -718,9 +713,7 @@ namespace CpuCores.Specs
 			// e.g. 1970-01-02 00:00 UTC gives 86400. Convert.ToInt64 rounds fractional seconds to
 			// the nearest whole.
 			var date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-			var unixTimestamp = Convert.ToInt64((target.ToUniversalTime() - date).TotalSeconds);
-
-			return unixTimestamp;
+			return Convert.ToInt64((target.ToUniversalTime() - date).TotalSeconds);
 		}
 
 		/// <summary>
@@ -752,13 +745,13 @@ namespace CpuCores.Specs
 		/// <summary>
 		///     Make a imgur album.
 		/// </summary>
-		/// <param name="cCookies">	The cookies.</param>
+		/// <param name="cookies">	The cookies.</param>
 		/// <param name="albumData">	[in,out] The album data returned by imgur.</param>
 		/// <param name="error">	[in,out] The error message, if any.</param>
 		/// <returns>
 		///     True if imgur answered, false if the request failed.
 		/// </returns>
-		private bool MakeImgurAlbum(CookieContainer cCookies, ref ImgurAlbumData albumData, ref string error)
+		private bool MakeImgurAlbum(CookieContainer cookies, ref ImgurAlbumData albumData, ref string error)
 		{
 			var newAlbumData = new ImgurAlbumData();
 			try
@@ -771,7 +764,7 @@ namespace CpuCores.Specs
 						var requestBody = @"apikey=YOUR_IMGUR_API_KEY&token=YOUR_IMGUR_TOKEN";
 						request.ContentType = @"application/x-www-form-urlencoded";
 						request.Method = @"POST";
-						request.CookieContainer = cCookies;
+						request.CookieContainer = cookies;
 						request.Accept = @"application/json, text/javascript, */*; q=0.01";
 						request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 						request.UserAgent = @"Mozilla/5.0 AppleWebKit/537.36 (KHTML, like Gecko) Chrome/36.0.1985.125 Safari/537.36";
@@ -878,7 +871,7 @@ namespace CpuCores.Specs
 		{
 			// Copies whatever TextStatTxt holds, which is empty while gathering is still running.
 			Clipboard.SetText(TextStatTxt.Text);
-			MessageBoxResult result = MessageBox.Show("Specs have been copied to clipboard.",
+			MessageBox.Show("Specs have been copied to clipboard.",
 				"Copy to Clipboard",
 				MessageBoxButton.OK,
 				MessageBoxImage.Information);
