@@ -44,11 +44,11 @@ namespace ClearMem.Models
          */
         public void Execute()
         {
-            var args = string.Format(CultureInfo.InvariantCulture, @"steam://rungameid/{0}", this.SteamID);
+            var uri = string.Format(CultureInfo.InvariantCulture, @"steam://rungameid/{0}", this.SteamID);
 
             // The URI is passed to the shell, which hands it to the registered steam: protocol
             // handler.
-            Process.Start(args);
+            Process.Start(uri);
         }
     }
 }

@@ -184,17 +184,17 @@ namespace ClearMem.Services
                     workingSetsBefore.Add(process.Id, process.WorkingSet64);
 
                     // We have ownership over this process.
-                    var memoryPointer = process.Handle;
+                    var processHandle = process.Handle;
 
                     // Empty working set.
-                    if (!_winApiService.CanEmptyWorkingSet(memoryPointer))
+                    if (!_winApiService.CanEmptyWorkingSet(processHandle))
                     {
                         // A process that cannot be emptied stays in workingSetsBefore and still
                         // appears in the report.
                         continue;
                     }
 
-                    _winApiService.EmptyWorkingSet(memoryPointer);
+                    _winApiService.EmptyWorkingSet(processHandle);
                 }
                 catch
                 {

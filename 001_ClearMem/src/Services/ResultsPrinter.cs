@@ -57,8 +57,6 @@ namespace ClearMem.Services
                 table.AppendLine();
             }
 
-            var memory = _winAPIFacade.GetPhysicallyInstalledSystemMemory();
-
             sb = new StringBuilder();
             sb.AppendLine(Resources.TextResources.LogFile_Title + " - (https://clearmem.com/results)");
             sb.AppendLine(string.Format("{0} {1}", Resources.TextResources.LogFile_Runtime, _memoryService.StartTime.ToString(CultureInfo.CurrentUICulture)));
@@ -68,11 +66,11 @@ namespace ClearMem.Services
             sb.AppendLine(table.ToString());
             sb.AppendLine();
 
-            // Holds the amount saved, not the usage after: 8000 before and 6500 after gives 1500.
-            var memoryAfter = _memoryService.MemoryBefore - _memoryService.MemoryAfter;
+            // The amount saved: 8000 before and 6500 after gives 1500.
+            var memorySaved = _memoryService.MemoryBefore - _memoryService.MemoryAfter;
             sb.AppendLine(string.Format("{0} {1} {2}", Resources.TextResources.LogFile_RamUsedAfter, Utilities.GetMegabytesReadable(_memoryService.MemoryAfter), Resources.TextResources.LogFile_AfterNote));
             sb.AppendLine();
-            sb.AppendLine(string.Format("{0} {1}", Utilities.GetMegabytesReadable(memoryAfter), Resources.TextResources.LogFile_AfterSaved));
+            sb.AppendLine(string.Format("{0} {1}", Utilities.GetMegabytesReadable(memorySaved), Resources.TextResources.LogFile_AfterSaved));
             sb.AppendLine();
             sb.AppendLine(Resources.TextResources.LogFile_Disclaimer);
 

@@ -36,7 +36,7 @@ namespace ClearMem.ViewModels
 		public OptionsWindowViewModel(IEventAggregator eventAggregator, IUnityContainer container)
 		{
 			if (eventAggregator == null)
-				throw new ArgumentNullException("eventArgregator");
+				throw new ArgumentNullException("eventAggregator");
 			_eventAggregator = eventAggregator;
 
 			if (container == null)

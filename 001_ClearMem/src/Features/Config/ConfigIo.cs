@@ -50,9 +50,8 @@ namespace ClearMem.Features.Config
             XElement runsElement = root.Element("Results");
             if (runsElement != null)
             {
-                foreach (XElement e in doc.Descendants("Run"))
+                foreach (XElement el in doc.Descendants("Run"))
                 {
-                    XElement el = e;
                     string timeString = el?.Attribute("Time")?.Value ?? String.Empty;
                     string path = el?.Element("Path")?.Value ?? String.Empty;
                     string icon = el?.Element("Icon")?.Value ?? String.Empty;

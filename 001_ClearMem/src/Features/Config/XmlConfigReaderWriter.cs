@@ -27,7 +27,7 @@ namespace ClearMem.Features.Config
             foreach (var element in document.Descendants(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(1386)))
             {
                 // A missing path, icon or name becomes an empty string and does not drop the run.
-                var tstamp = element?.Attribute(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8435))?.Value ?? string.Empty;
+                var timeString = element?.Attribute(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8435))?.Value ?? string.Empty;
                 var path = element?.Element(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8444))?.Value ?? string.Empty;
                 var icon = element?.Element(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8453))?.Value ?? string.Empty;
                 var name = element?.Element(c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8462))?.Value ?? string.Empty;
@@ -39,20 +39,20 @@ namespace ClearMem.Features.Config
 
                 // AssumeUniversal reads a timestamp with no offset as UTC but returns local time,
                 // so ToUniversalTime below turns it back into UTC.
-                if (DateTime.TryParseExact(tstamp, c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8495), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out DateTime smp))
+                if (DateTime.TryParseExact(timeString, c1dd7bfe62922ae6e8a0a26e0cbd2c468.c485708cfa98d8477737eb32e00b52e66(8495), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out DateTime time))
                 {
-                    if (long.TryParse(before, out long bvl))
+                    if (long.TryParse(before, out long beforeValue))
                     {
-                        if (long.TryParse(after, out long avl))
+                        if (long.TryParse(after, out long afterValue))
                         {
                             runs.Add(new Run
                             {
-                                Time = smp.ToUniversalTime(),
+                                Time = time.ToUniversalTime(),
                                 Path = path,
                                 Icon = icon,
                                 Name = name,
-                                Before = bvl,
-                                After = avl,
+                                Before = beforeValue,
+                                After = afterValue,
                             });
                         }
                     }
