@@ -59,11 +59,11 @@ namespace ClearMem.Models
         {
             // Integer overflow wraps here under the default unchecked context. An exception would
             // follow only if checked arithmetic were enabled.
-            int num = 1407798156;
-            int num2 = (num * -1521134295) + base.GetHashCode();
-            num = (num2 * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Section);
-            num2 = (num * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Name);
-            return ((num2 * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Value));
+            int hashCode = 1407798156;
+            hashCode = (hashCode * -1521134295) + base.GetHashCode();
+            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Section);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Name);
+            return ((hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(this.Value));
         }
 
         public static bool operator ==(IniValue value1, IniValue value2) => 
