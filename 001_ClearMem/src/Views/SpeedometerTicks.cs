@@ -115,17 +115,11 @@ namespace ClearMem.Views
             for (int i = 0; i < ticks; i++)
             {
                 double startMilliseconds = i * interval;
-                double endMilliseconds = startMilliseconds + TickVelocity;
 
-                // Ticks whose window has not started yet stay hidden.
+                // Ticks whose window has not started yet stay hidden; every other tick is drawn
+                // whole.
                 if (ElapsedMilliseconds < startMilliseconds)
                 {
-                    continue;
-                }
-
-                if (ElapsedMilliseconds > endMilliseconds)
-                {
-                    figures.Add(CreateTickFigure(i, InnerRadius, OuterRadius));
                     continue;
                 }
 
