@@ -10,12 +10,10 @@ namespace ClearMem.Services
     public class ResultsPrinter : IResultsPrinter
     {
         private readonly IMemoryService _memoryService;
-        private readonly IWinAPIFacade _winAPIFacade;
 
-        public ResultsPrinter(IMemoryService memoryService, IWinAPIFacade winAPIFacade)
+        public ResultsPrinter(IMemoryService memoryService)
         {
             _memoryService = memoryService;
-            _winAPIFacade = winAPIFacade;
         }
 
         public async Task<bool> Export(string path)
